@@ -40,11 +40,11 @@ public class HeartBarController : MonoBehaviour {
 	/// up.
 	/// </summary>
 	public void barUpdate (float num) {
-		if (hearts.Count > num) {
+		if (hearts.Count > Mathf.Ceil (num)) {
 			GameObject h = hearts.Pop ();
 			Destroy (h);
 		}
-		else if (hearts.Count < num) {
+		else if (hearts.Count < Mathf.Ceil (num)) {
 			GameObject h = Instantiate (Heart);
 			h.transform.SetParent (transform.Find ("Hearts"));
 			hearts.Push (h);
@@ -58,7 +58,7 @@ public class HeartBarController : MonoBehaviour {
 	private void cleanHearts () {
 		foreach(GameObject h in hearts) {
 			Image img = h.GetComponent<Image> ();	
-			img.color = new Color (255, 255, 255, 255);
+			img.color = new Color (1, 1, 1, 1);
 		}
 	}
 }

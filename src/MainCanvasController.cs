@@ -95,7 +95,7 @@ public class MainCanvasController : MonoBehaviour {
 	/// System.Collections types from the core library whose generic arguments pass the same check;
 	/// anything else throws.
 	/// </summary>
-	private sealed class SaveBinder : SerializationBinder {
+	public sealed class SaveBinder : SerializationBinder {
 		public override System.Type BindToType (string assemblyName, string typeName) {
 			System.Type type = System.Type.GetType (typeName + ", " + assemblyName);
 			if (type != null && isAllowed (type)) {
@@ -354,5 +354,5 @@ public class MainCanvasController : MonoBehaviour {
 [System.Serializable]
 public class Save {
 	public MainCanvasController.difficulty setDifficulty;
-	public Dictionary<string,ArrayList> Data;
+	public Dictionary<string,ArrayList> Data = new Dictionary<string, ArrayList> ();
 }
