@@ -87,9 +87,9 @@ public class CanvasController : MonoBehaviour {
 		Save save = new Save ();
 		if (File.Exists (path)) {
 			bf.Binder = new MainCanvasController.SaveBinder ();
-			FileStream file = File.Open (path, FileMode.Open);
-			save = (Save)bf.Deserialize (file);
-			file.Close ();
+			using (FileStream file = File.Open (path, FileMode.Open)) {
+				save = (Save)bf.Deserialize (file);
+			}
 		}
 		save.setDifficulty = MainCanvasController.dif;
 		string song = MainCanvasController.levelAudio.name;

@@ -30,14 +30,17 @@ public class LoadAudio : MonoBehaviour {
 				Directory.CreateDirectory (Path.GetTempPath() + "\\Temp_Music");
 				File.WriteAllBytes (Path.GetTempPath () + "\\Temp_Music\\" + name + ".wav", File.ReadAllBytes (fpath));
 
-				WWW www = new WWW ("file://" + Path.GetTempPath () + "\\Temp_Music\\" + name + ".wav");
+				using WWW www = new WWW ("file://" + Path.GetTempPath () + "\\Temp_Music\\" + name + ".wav");
 				AudioClip clip = www.GetAudioClip (true, false);
 				clip.name = name;
-				// Yields until the clip data is ready, so clips are added one at a time.
-				while (!clip.loadState.Equals (AudioDataLoadState.Loaded)) {
+				// Yields until the clip data is ready, so clips are added one at a time; a file that
+				// fails to decode is left out.
+				while (!clip.loadState.Equals (AudioDataLoadState.Loaded) && !clip.loadState.Equals (AudioDataLoadState.Failed)) {
 					yield return www;
 				}
-				temp.Add (clip);
+				if (clip.loadState.Equals (AudioDataLoadState.Loaded)) {
+					temp.Add (clip);
+				}
 			}
 			canvas.addToAudioClips(count, temp);
 		}

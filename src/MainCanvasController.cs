@@ -68,9 +68,9 @@ public class MainCanvasController : MonoBehaviour {
 			BinaryFormatter bf = new BinaryFormatter();
 			// The binder limits which types the save stream may create.
 			bf.Binder = new SaveBinder ();
-			FileStream file = File.Open (Application.persistentDataPath + "/gamesave.save", FileMode.Open);
-			save = (Save)bf.Deserialize (file);
-			file.Close ();
+			using (FileStream file = File.Open (Application.persistentDataPath + "/gamesave.save", FileMode.Open)) {
+				save = (Save)bf.Deserialize (file);
+			}
 			dif = save.setDifficulty;
 			playerData = save.Data;
 		}

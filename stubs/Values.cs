@@ -99,7 +99,7 @@ namespace UnityEngine {
 		public static int Range (int min, int max) => random.Next (min, max);
 	}
 
-	public enum AudioDataLoadState { Loaded }
+	public enum AudioDataLoadState { Loaded, Failed }
 
 	public enum FFTWindow { BlackmanHarris }
 
@@ -110,7 +110,7 @@ namespace UnityEngine {
 		public float length => data.Length / (float)frequency;
 	}
 
-	public class WWW {
+	public class WWW : IDisposable {
 		string path;
 
 		public WWW (string url) {
@@ -118,15 +118,27 @@ namespace UnityEngine {
 		}
 
 		/// <summary>
-		/// Decodes the whole .wav at once, mixed down to one channel.
+		/// Decodes the whole .wav at once, mixed down to one channel; a file that does not decode
+		/// gives a clip in the Failed state.
 		/// </summary>
 		public AudioClip GetAudioClip (bool threeD, bool stream) {
-			using WaveFileReader reader = new WaveFileReader (path);
-			ISampleProvider samples = reader.WaveFormat.Channels == 2 ? reader.ToSampleProvider ().ToMono () : reader.ToSampleProvider ();
-			AudioClip clip = new AudioClip { data = new float [reader.SampleCount], frequency = reader.WaveFormat.SampleRate };
-			for (int read = 0, n; read < clip.data.Length && (n = samples.Read (clip.data, read, clip.data.Length - read)) > 0; read += n) {
+			try {
+				using WaveFileReader reader = new WaveFileReader (path);
+				ISampleProvider samples = reader.WaveFormat.Channels == 2 ? reader.ToSampleProvider ().ToMono () : reader.ToSampleProvider ();
+				AudioClip clip = new AudioClip { data = new float [reader.SampleCount], frequency = reader.WaveFormat.SampleRate };
+				for (int read = 0, n; read < clip.data.Length && (n = samples.Read (clip.data, read, clip.data.Length - read)) > 0; read += n) {
+				}
+				return clip;
 			}
-			return clip;
+			catch (Exception) {
+				return new AudioClip { loadState = AudioDataLoadState.Failed };
+			}
+		}
+
+		/// <summary>
+		/// The host's request holds nothing once the clip is decoded.
+		/// </summary>
+		public void Dispose () {
 		}
 	}
 
