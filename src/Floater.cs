@@ -17,12 +17,12 @@ public class Floater : MonoBehaviour {
 	public void setAmount(int amt) {
 		if (amt > 0) {
 			t.color = Color.green;
-			t.text = ("+" + amt);
+			t.text = "+" + amt;
 			modifier = 1;
 		}
 		else if (amt < 0) {
 			t.color = Color.red;
-			t.text = (string.Empty + amt);
+			t.text = amt.ToString ();
 			modifier = -1;
 		}
 		// An amount of zero leaves the text unchanged but still schedules the destroy.

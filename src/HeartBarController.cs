@@ -19,7 +19,7 @@ public class HeartBarController : MonoBehaviour {
 		for (int i = 0; i < MAX; ++i) {
 			GameObject h = Instantiate (Heart);
 			h.transform.SetParent (transform.Find ("Hearts"));
-			h.name = ("" + i);
+			h.name = i.ToString ();
 			hearts.Push (h);
 		}
 	}
@@ -58,7 +58,7 @@ public class HeartBarController : MonoBehaviour {
 	private void cleanHearts () {
 		foreach(GameObject h in hearts) {
 			Image img = h.GetComponent<Image> ();	
-			img.color = new Color (1, 1, 1, 1);
+			img.color = Color.white;
 		}
 	}
 }

@@ -235,7 +235,7 @@ public class MainCanvasController : MonoBehaviour {
 		curLevel = levelnum;
 		foreach (AudioClip a in this.audioclips [levelnum]) {
 			// Parented to the canvas first and moved into the list content at the end of the loop.
-			GameObject temp = Instantiate (button, transform.transform);
+			GameObject temp = Instantiate (button, transform);
 			temp.name = a.name;
 			temp.transform.Find ("Text").GetComponent<Text> ().text = a.name;
 			if (playerData.ContainsKey (a.name)) {
@@ -279,7 +279,7 @@ public class MainCanvasController : MonoBehaviour {
 		}
 		if((bool)data[num]){
 			temp.transform.Find(diff).GetComponent<Image>().color = col;
-			temp.transform.Find(diff).Find("Text").GetComponent<Text>().text = (string.Empty + data[num+1]);
+			temp.transform.Find(diff).Find("Text").GetComponent<Text>().text = data[num+1].ToString ();
 		}
 		else {
 			temp.transform.Find(diff).GetComponent<Image>().color = Color.gray;

@@ -18,8 +18,8 @@ public class Mover : MonoBehaviour {
 	private void Start () {
 		aud = GameObject.Find ("_Audio").GetComponent<AudioController> ();
 		if (this.CompareTag("Coin") || this.CompareTag("Rewind") || this.CompareTag("Health") || this.CompareTag("FastForward")) {
-			innerTrans = transform.Find ("Model").GetComponent<Transform> ();
-			baseY = innerTrans.transform.localPosition.y;
+			innerTrans = transform.Find ("Model");
+			baseY = innerTrans.localPosition.y;
 			floating = true;
 		}
 	}
@@ -27,11 +27,10 @@ public class Mover : MonoBehaviour {
 	void Update () {
 		float moveDist = Time.deltaTime * speed * aud.getModifier ();
 		if (floating) {
-			float xx = baseY;
 			// Uses fixedTime, so every pickup bobs in the same phase with a two-second period at
 			// frequency 1.
-			xx += Mathf.Sin (Time.fixedTime * Mathf.PI * frequency) * amplitude;
-			innerTrans.transform.localPosition = new Vector2 (innerTrans.transform.localPosition.x, xx);
+			float y = baseY + Mathf.Sin (Time.fixedTime * Mathf.PI * frequency) * amplitude;
+			innerTrans.localPosition = new Vector2 (innerTrans.localPosition.x, y);
 		}
 		if (this.CompareTag ("Path")) {
 			transform.Translate (0, moveDist, 0);
@@ -53,7 +52,7 @@ public class Mover : MonoBehaviour {
 	private void OnTriggerEnter(Collider other) {
 		if(other.CompareTag("Enemy") && !this.CompareTag("Path")) {
 			if (this.CompareTag ("Enemy")) {
-				if (other.gameObject.transform.position.y < this.gameObject.transform.position.y) {
+				if (other.transform.position.y < transform.position.y) {
 					Destroy (this.gameObject);
 				}
 				else {

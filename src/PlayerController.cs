@@ -19,7 +19,7 @@ public class PlayerController : MonoBehaviour {
 	
 	private void Awake () {
 		max = 4;
-		score = new int();
+		score = 0;
 		maxHealth = 5f;
 		health = maxHealth;
 		aud = GameObject.Find ("_Audio").GetComponent<AudioController> ();
