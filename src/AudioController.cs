@@ -68,8 +68,8 @@ public class AudioController : MonoBehaviour {
 		else if (band == 7) {
 			prefab = "FastForward";
 		}
-		GameObject temp = Instantiate (Resources.Load<GameObject> ("Prefabs/Main/" + prefab));
-		temp.transform.localPosition = new Vector3 ((band % 5) * 2 - 4, 0, 21);
+		GameObject spawned = Instantiate (Resources.Load<GameObject> ("Prefabs/Main/" + prefab));
+		spawned.transform.localPosition = new Vector3 ((band % 5) * 2 - 4, 0, 21);
 	}
 
 	public float[] GetBandBuffer () {

@@ -45,8 +45,7 @@ public class CanvasController : MonoBehaviour {
 	/// </summary>
 	public void updateScore (int s, int amt) {
 		score.text = "Score: " + s;
-		GameObject temp = Instantiate (floater, transform);
-		temp.GetComponent<Floater> ().setAmount (amt);
+		Instantiate (floater, transform).GetComponent<Floater> ().setAmount (amt);
 	}
 
 	public void healthUpdate (float health) {

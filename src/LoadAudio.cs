@@ -20,7 +20,7 @@ public class LoadAudio : MonoBehaviour {
 			var files = Directory.GetFiles (Application.streamingAssetsPath + "/Audio/Level " + count + "/", "*.*", SearchOption.AllDirectories)
 				.Where(s => s.EndsWith (".wav")).ToList ();
 
-			var temp = new List<AudioClip> ();
+			var clips = new List<AudioClip> ();
 
 			foreach (var fpath in files) {	
 				// Strips the folder and the four-character ".wav" extension; this split only finds
@@ -39,10 +39,10 @@ public class LoadAudio : MonoBehaviour {
 					yield return www;
 				}
 				if (clip.loadState.Equals (AudioDataLoadState.Loaded)) {
-					temp.Add (clip);
+					clips.Add (clip);
 				}
 			}
-			canvas.addToAudioClips(count, temp);
+			canvas.addToAudioClips(count, clips);
 		}
 	}
 }

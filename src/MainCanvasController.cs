@@ -127,9 +127,9 @@ public class MainCanvasController : MonoBehaviour {
 		}
 	}
 		
-	private List<AudioClip> convToList (Object[] temp) {
+	private List<AudioClip> convToList (Object[] objects) {
 		List<AudioClip> list = new List<AudioClip> ();
-		foreach (Object c in temp) {
+		foreach (Object c in objects) {
 			list.Add ((AudioClip)c);
 		}
 		return list;
@@ -235,32 +235,32 @@ public class MainCanvasController : MonoBehaviour {
 		curLevel = levelnum;
 		foreach (AudioClip a in this.audioclips [levelnum]) {
 			// Parented to the canvas first and moved into the list content at the end of the loop.
-			GameObject temp = Instantiate (button, transform);
-			temp.name = a.name;
-			temp.transform.Find ("Text").GetComponent<Text> ().text = a.name;
+			GameObject songButton = Instantiate (button, transform);
+			songButton.name = a.name;
+			songButton.transform.Find ("Text").GetComponent<Text> ().text = a.name;
 			if (playerData.ContainsKey (a.name)) {
 				ArrayList data = playerData [a.name];
 				// Each song's list holds pairs per difficulty: a bool at 0, 2 and 4 for whether it
 				// was played, and the score just after it.
-				setData (temp, data, 0);
-				setData (temp, data, 2);
-				setData (temp, data, 4);
+				setData (songButton, data, 0);
+				setData (songButton, data, 2);
+				setData (songButton, data, 4);
 			} else {
-				temp.transform.Find ("Casual").GetComponent<Image> ().color = Color.gray;
-				temp.transform.Find ("Casual").Find ("Text").GetComponent<Text> ().text = "---";
-				temp.transform.Find ("Normal").GetComponent<Image> ().color = Color.gray;
-				temp.transform.Find ("Normal").Find ("Text").GetComponent<Text> ().text = "---";
-				temp.transform.Find ("Expert").GetComponent<Image> ().color = Color.gray;
-				temp.transform.Find ("Expert").Find ("Text").GetComponent<Text> ().text = "---";
+				songButton.transform.Find ("Casual").GetComponent<Image> ().color = Color.gray;
+				songButton.transform.Find ("Casual").Find ("Text").GetComponent<Text> ().text = "---";
+				songButton.transform.Find ("Normal").GetComponent<Image> ().color = Color.gray;
+				songButton.transform.Find ("Normal").Find ("Text").GetComponent<Text> ().text = "---";
+				songButton.transform.Find ("Expert").GetComponent<Image> ().color = Color.gray;
+				songButton.transform.Find ("Expert").Find ("Text").GetComponent<Text> ().text = "---";
 			}
-			temp.transform.SetParent (music.transform.Find ("Music List").Find ("Viewport").Find ("Content"));
+			songButton.transform.SetParent (music.transform.Find ("Music List").Find ("Viewport").Find ("Content"));
 		}
 	}
 
 	/// <summary>
 	/// num must be 0, 2 or 4; other values leave diff empty and the lookup by name fails.
 	/// </summary>
-	private void setData (GameObject temp, ArrayList data, int num) {
+	private void setData (GameObject songButton, ArrayList data, int num) {
 		string diff = string.Empty;
 		Color col = Color.gray;
 		switch (num) {
@@ -278,12 +278,12 @@ public class MainCanvasController : MonoBehaviour {
 				break;
 		}
 		if((bool)data[num]){
-			temp.transform.Find(diff).GetComponent<Image>().color = col;
-			temp.transform.Find(diff).Find("Text").GetComponent<Text>().text = data[num+1].ToString ();
+			songButton.transform.Find(diff).GetComponent<Image>().color = col;
+			songButton.transform.Find(diff).Find("Text").GetComponent<Text>().text = data[num+1].ToString ();
 		}
 		else {
-			temp.transform.Find(diff).GetComponent<Image>().color = Color.gray;
-			temp.transform.Find(diff).Find("Text").GetComponent<Text>().text = "---";
+			songButton.transform.Find(diff).GetComponent<Image>().color = Color.gray;
+			songButton.transform.Find(diff).Find("Text").GetComponent<Text>().text = "---";
 		}
 	}
 

@@ -22,16 +22,16 @@ public class PathController : MonoBehaviour {
 	void Start () {
 		// curLevel is zero-based, so 0 to 3 select Sand, Jungle, Snow and Ocean.
 		path = paths[MainCanvasController.curLevel];
-		GameObject temp = Instantiate (path, transform);
-		temp.transform.SetParent (transform);
-		temp.transform.localPosition = new Vector3 (0, 0, 7.5f);
+		GameObject tile = Instantiate (path, transform);
+		tile.transform.SetParent (transform);
+		tile.transform.localPosition = new Vector3 (0, 0, 7.5f);
 	}
 
 
 	public void spawnNewPath () {
-		GameObject temp = Instantiate (path, transform);
-		temp.transform.SetParent (transform);
+		GameObject tile = Instantiate (path, transform);
+		tile.transform.SetParent (transform);
 		// New tiles start at local z 21, and each moving tile asks for one when it reaches z 6.
-		temp.transform.localPosition = new Vector3 (0, 0, 21);
+		tile.transform.localPosition = new Vector3 (0, 0, 21);
 	}
 }
