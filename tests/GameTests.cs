@@ -13,18 +13,18 @@ using Xunit;
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job, through the example's scenes; each test has its own songs and save folder.
+/// One test a feature, through the example's scenes; each test has its own songs and save folder.
 /// </summary>
-public class JobTests {
+public class GameTests {
 
 	const string content = "Canvas/Music/Music List/Viewport/Content/";
 	static string save => Application.persistentDataPath + "/gamesave.save";
 
-	static JobTests () {
+	static GameTests () {
 		Scenes.register ();
 	}
 
-	public JobTests () {
+	public GameTests () {
 		Application.persistentDataPath = Application.streamingAssetsPath = Directory.CreateTempSubdirectory ().FullName;
 		for (int level = 1; level < 5; level++) {
 			Directory.CreateDirectory (Application.streamingAssetsPath + "/Audio/Level " + level);
